@@ -1,0 +1,42 @@
+using AldaRio.General;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PaymentEvents
+{
+  /// <summary>
+  /// Fills one event panel; the payment manager keeps one instance for bills and one for optional
+  /// events.
+  /// </summary>
+  public class EventContainer : MonoBehaviour
+  {
+    [SerializeField] private TMP_Text screenTitle;
+
+    [SerializeField] private Image backgroundImage;
+
+    [SerializeField] private TMP_Text titleText;
+
+    [SerializeField] private TMP_Text costText;
+
+    [SerializeField] private TMP_Text descriptionText;
+    [SerializeField] private Image detailsBackgroundImage;
+
+    public void ShowEvent(PaymentEvent paymentEvent, float cost)
+    {
+      screenTitle.text = paymentEvent.ScreenTitle;
+      titleText.text = paymentEvent.Name;
+      detailsBackgroundImage.sprite = paymentEvent.DetailsBackgroundSprite;
+      descriptionText.text = "";
+      costText.text = cost.ToString() + "€";
+      // The background is only switched on and set, never switched off, so a container keeps the
+      // previous image when an event has none.
+      if (paymentEvent.BackgroundImage != null)
+      {
+        backgroundImage.gameObject.SetActive(true);
+        backgroundImage.sprite = paymentEvent.BackgroundImage;
+      }
+    }
+
+  }
+}
