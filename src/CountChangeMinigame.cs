@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BeyondDigits.General;
+using AldaRio.General;
 using Money;
 using UnityEngine;
 using UnityEngine.UI;
-using BeyondDigits.Audio;
+using AldaRio.Audio;
 using TMPro;
 
 public class CountChangeMinigame : MonoBehaviour
@@ -51,7 +51,7 @@ public class CountChangeMinigame : MonoBehaviour
 
     private async Task StartAsync()
     {
-        await PanelManager.Instance.OpenPanelAsync(PanelTag.COUNT_CHANGE_MINIGAME);
+        await TransitionManager.Instance.Transition(PanelTag.COUNT_CHANGE_MINIGAME, false);
 
 
         /* Questionnaire */

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BeyondDigits.General;
+using AldaRio.General;
 using Money;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using BeyondDigits.Audio;
+using AldaRio.Audio;
 using Achievements;
 
 public class PayForProductMinigame : MonoBehaviour
@@ -111,7 +111,7 @@ public class PayForProductMinigame : MonoBehaviour
 
     private async Task StartAsync()
     {
-        await PanelManager.Instance.OpenPanelAsync(PanelTag.PAY_MINIGAME);
+        await TransitionManager.Instance.Transition(PanelTag.PAY_MINIGAME, false);
 
         StartPaymentMinigame();
         isStarting = false;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using System;
-using BeyondDigits.General;
+using AldaRio.General;
 
 
 public class QuestionnaireManager : MonoBehaviour

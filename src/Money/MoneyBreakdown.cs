@@ -197,6 +197,14 @@ namespace Money
     }
 
     /// <summary>
+    /// Each entry's value in cents and count; MoneyManager.FromJson reads it back.
+    /// </summary>
+    public string ToJson()
+    {
+        return Newtonsoft.Json.JsonConvert.SerializeObject(breakdown.Select(dc => new { dc.denomination.ValueInCents, dc.count }));
+    }
+
+    /// <summary>
     /// Builds a new breakdown and never changes either operand; counts are merged by ValueInCents.
     /// </summary>
     public static MoneyBreakdown operator +(MoneyBreakdown left, MoneyBreakdown right)

@@ -1,0 +1,10 @@
+namespace AldaRio.Audio
+{
+    public enum AudioTag
+    {
+        PICK,
+        CORRECT,
+        PERFECT,
+        FAILED
+    }
+}

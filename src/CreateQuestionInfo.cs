@@ -1,0 +1,6 @@
+public struct CreateQuestionInfo
+{
+    public string questionText;
+    public string[] answers;
+    public int correctAnswerIndex;
+}

@@ -1,0 +1,8 @@
+namespace AldaRio.General
+{
+    public enum Position
+    {
+        WALLET,
+        DROPZONE
+    }
+}

@@ -1,0 +1,18 @@
+namespace PaymentEvents
+{
+  public enum Type
+  {
+    NO_EVENT,
+    COUNT_MONEY_MINIGAME,
+    PAY_MINIGAME,
+    COUNT_CHANGE_MINIGAME,
+    PAY_ELECTRICITY,
+    PAY_WATER,
+    PAY_INTERNET,
+    PAY_RENT,
+    DINNER_EVENT,
+    FOOD_ORDER_EVENT,
+    SHOPPING_EVENT,
+    TRAVEL_EVENT
+  }
+}

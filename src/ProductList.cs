@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class ProductList : ScriptableObject
+{
+    public Product[] Products;
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Omega.Settings
+{
+    [Serializable]
+    public class AppSettings
+    {
+        public string ServerUrl;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Statistics
+{
+    public class Action
+    {
+        public PaymentEvents.Type Type;
+        public int Evaluation;
+    }
+}
