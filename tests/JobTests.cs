@@ -181,11 +181,14 @@ namespace Tests
             {
                 Save save = Game.Save(Game.Month(31, (2, PAY_INTERNET), (9, PAY_RENT)), 5, MONEY_45);
                 save.Stats.PerfectPayments = 3;
+                save.Stats.AddEvaluation(PAY_INTERNET, 2);
                 save.Achievements.Add("First perfect payment");
                 game.PutSave("P-003", save);
                 game.Play(2);
                 Assert.Equal(4500, game.WalletCents());
                 Assert.Equal(3, Player.Stats.PerfectPayments);
+                Assert.Equal(2, Player.Stats.PayInternetEvaluation.TotalScore);
+                Assert.Equal(1, Player.Stats.PayInternetEvaluation.Attempts);
                 Assert.Equal(new[] { "First perfect payment" }, Player.AchievementNames);
                 Assert.True(game.WaitFor("The rent for your flat is due."));
                 Assert.Contains("Grid/Cell3/Icon  [picture internet-icon]", game.Screen);

@@ -98,7 +98,7 @@ namespace Statistics
         public int Attempts => actions.Count;
         
         private PaymentEvents.Type type;
-        private int totalScore;
+        [Newtonsoft.Json.JsonProperty] private int totalScore;
         
         private List<Action> actions = new List<Action>();
 
