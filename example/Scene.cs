@@ -243,49 +243,45 @@ namespace Example
 
         private PayForProductMinigame BuildPayMinigame(Transform canvas)
         {
-            GameObject minigameCanvas = Node("PayMinigame", canvas);
-            GameObject panel = Node("Panel", minigameCanvas.transform, OFF_SCREEN, 270, SCREEN_WIDTH, 540);
-            Transform node = panel.transform;
-            PayForProductMinigame minigame = minigameCanvas.AddComponent<PayForProductMinigame>();
-            Set(minigame, "minigameCanvas", minigameCanvas.AddComponent<Canvas>());
-            Set(minigame, "productList", productList);
+            PayForProductMinigame minigame = Minigame<PayForProductMinigame>("PayMinigame", PanelTag.PAY_MINIGAME, canvas, 140, out Transform node);
             Set(minigame, "titleText", Text("Title", node, 0, 220, ""));
-            Set(minigame, "productTitleText", Text("Product", node, 0, 140, ""));
-            Set(minigame, "productImage", Node("ProductImage", node, -300, 60, 150, 150).AddComponent<Image>());
-            Set(minigame, "costText", Text("Cost", node, 0, 60, ""));
-            Set(minigame, "moneyDropZone", dropZone);
             Set(minigame, "tryPayingButton", Button("Pay", node, 0, -100, "Pay"));
-            Set(minigame, "endGameButton", Button("End", node, 700, 220, "End game"));
-            Panel(PanelTag.PAY_MINIGAME, panel, true, minigameCanvas);
-            minigameCanvas.SetActive(false);
             return minigame;
         }
 
         private CountChangeMinigame BuildCountChangeMinigame(Transform canvas)
         {
-            GameObject minigameCanvas = Node("CountChangeMinigame", canvas);
-            GameObject panel = Node("Panel", minigameCanvas.transform, OFF_SCREEN, 270, SCREEN_WIDTH, 540);
-            Transform node = panel.transform;
-            CountChangeMinigame minigame = minigameCanvas.AddComponent<CountChangeMinigame>();
-            Set(minigame, "minigameCanvas", minigameCanvas.AddComponent<Canvas>());
-            Set(minigame, "productList", productList);
-            Set(minigame, "productTitleText", Text("Product", node, 0, 220, ""));
-            Set(minigame, "productImage", Node("ProductImage", node, -300, 150, 150, 150).AddComponent<Image>());
-            Set(minigame, "costText", Text("Cost", node, 0, 150, ""));
-            Set(minigame, "moneyDropZone", dropZone);
-            Set(minigame, "endGameButton", Button("End", node, 700, 220, "End game"));
-
-            QuestionnaireManager questionnaire = panel.AddComponent<QuestionnaireManager>();
-            questionnaire.questionText = (TextMeshProUGUI)Text("Question", node, 0, 80, "");
+            CountChangeMinigame minigame = Minigame<CountChangeMinigame>("CountChangeMinigame", PanelTag.COUNT_CHANGE_MINIGAME, canvas, 220, out Transform node);
+            QuestionnaireManager questionnaire = node.gameObject.AddComponent<QuestionnaireManager>();
+            questionnaire.questionText = (TextMeshProUGUI)Text("Question", node, 0, 0, "");
             questionnaire.answerButtons = new Button[4];
             questionnaire.answerTexts = new TextMeshProUGUI[4];
             for (int i = 0; i < 4; i++)
             {
-                questionnaire.answerButtons[i] = Button("Answer" + (i + 1), node, -450 + i * 300, -20, "");
+                questionnaire.answerButtons[i] = Button("Answer" + (i + 1), node, -450 + i * 300, -100, "");
                 questionnaire.answerTexts[i] = questionnaire.answerButtons[i].GetComponentsInChildren<TextMeshProUGUI>()[0];
             }
-            Panel(PanelTag.COUNT_CHANGE_MINIGAME, panel, true, minigameCanvas);
+            return minigame;
+        }
+
+        /// <summary>
+        /// A minigame's own inactive canvas with its sliding panel: product, cost and End button.
+        /// </summary>
+        private T Minigame<T>(string name, PanelTag tag, Transform canvas, float productY, out Transform node) where T : MonoBehaviour, new()
+        {
+            GameObject minigameCanvas = Node(name, canvas);
             minigameCanvas.SetActive(false);
+            GameObject panel = Node("Panel", minigameCanvas.transform, OFF_SCREEN, 270, SCREEN_WIDTH, 540);
+            node = panel.transform;
+            T minigame = minigameCanvas.AddComponent<T>();
+            Set(minigame, "minigameCanvas", minigameCanvas.AddComponent<Canvas>());
+            Set(minigame, "productList", productList);
+            Set(minigame, "productTitleText", Text("Product", node, 0, productY, ""));
+            Set(minigame, "productImage", Node("ProductImage", node, -300, productY - 80, 150, 150).AddComponent<Image>());
+            Set(minigame, "costText", Text("Cost", node, 0, productY - 80, ""));
+            Set(minigame, "moneyDropZone", dropZone);
+            Set(minigame, "endGameButton", Button("End", node, 700, 220, "End game"));
+            Panel(tag, panel, true, minigameCanvas);
             return minigame;
         }
 

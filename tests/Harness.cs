@@ -88,13 +88,18 @@ namespace Tests
         }
 
         /// <summary>
-        /// Logs in, enters as the player at index and presses Play.
+        /// Logs in and enters as the player at index, up to the main menu.
         /// </summary>
-        public void Play(int index = 0)
+        public void Enter(int index = 0)
         {
             Login();
             Do("select Canvas/PlayerSelection/Identifier " + index, "click Canvas/PlayerSelection/Enter");
             Assert(WaitFor("[button] Play"));
+        }
+
+        public void Play(int index = 0)
+        {
+            Enter(index);
             Do("click Canvas/MainMenu/Play");
         }
 

@@ -201,9 +201,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                game.Login();
-                game.Do("click Canvas/PlayerSelection/Enter");
-                Assert.True(game.WaitFor("[button] Play"));
+                game.Enter();
                 game.Do("click Canvas/MainMenu/PayMinigame");
                 Assert.True(game.WaitFor("Pay for this item"));
                 string costLine = game.Lines().First(l => l.StartsWith("Canvas/PayMinigame/Panel/Cost"));
@@ -242,9 +240,7 @@ namespace Tests
         {
             using (Game game = new Game())
             {
-                game.Login();
-                game.Do("click Canvas/PlayerSelection/Enter");
-                Assert.True(game.WaitFor("[button] Play"));
+                game.Enter();
                 game.Do("click Canvas/MainMenu/CountChangeMinigame");
                 Assert.True(game.WaitFor("What is the correct change"));
                 string costLine = game.Lines().First(l => l.StartsWith("Canvas/CountChangeMinigame/Panel/Cost"));
