@@ -155,10 +155,7 @@ namespace Tests
             using (Game game = new Game())
             {
                 game.PutSave("P-001", Game.Save(Game.Month(31, (29, PAY_INTERNET)), 27, MONEY_45));
-                StartEvent(game, "Mandatory");
-                game.Pay("note 20 €", "note 10 €", "note 5 €");
-                game.Do("click Canvas/MoneyTable/Pay");
-                Assert.True(game.WaitFor("perfect payment"));
+                PayInternetExactly(game);
                 game.Do("click " + POPUP + "RightButton");
 
                 Assert.True(game.WaitFor("Title  Well Done"));
@@ -262,10 +259,7 @@ namespace Tests
             using (Game game = new Game())
             {
                 game.PutSave("P-001", Game.Save(Game.Month(31, (2, PAY_INTERNET)), 0, MONEY_45));
-                StartEvent(game, "Mandatory");
-                game.Pay("note 20 €", "note 10 €", "note 5 €");
-                game.Do("click Canvas/MoneyTable/Pay");
-                Assert.True(game.WaitFor("You made a perfect payment!"));
+                PayInternetExactly(game);
                 Assert.True(game.WaitFor("SmallPopup/Title  Achievement unlocked"));
                 Assert.Contains("First perfect payment: Pay the exact amount once.", game.Screen);
                 game.Do("click " + POPUP + "RightButton");
@@ -314,6 +308,17 @@ namespace Tests
             Assert.True(game.WaitFor("Title  " + kind));
             game.Do("click " + POPUP + "LeftButton");
             Assert.True(game.WaitFor("Canvas/MoneyTable/Pay  [button] Pay", 15));
+        }
+
+        /// <summary>
+        /// Starts the save's internet bill (35 euros) and pays it exactly from MONEY_45.
+        /// </summary>
+        private static void PayInternetExactly(Game game)
+        {
+            StartEvent(game, "Mandatory");
+            game.Pay("note 20 €", "note 10 €", "note 5 €");
+            game.Do("click Canvas/MoneyTable/Pay");
+            Assert.True(game.WaitFor("You made a perfect payment!"));
         }
 
         private static int Cents(string line)
