@@ -186,13 +186,13 @@ public class PayForProductMinigame : MonoBehaviour
         AudioManager.PlayAudio(AudioTag.PERFECT);
 
         Player.Stats.AddEvaluation(PaymentEvents.Type.PAY_MINIGAME, score);
-        AchievementManager.Instance.CheckAchievements();
 
         // Check perfect payment
         if(score == 2)
         {
             Player.Stats.PerfectPayments++;
         }
+        AchievementManager.Instance.CheckAchievements();
 
         Analytics.AnalyticsManager.SendAnalytics(PaymentEvents.Type.PAY_MINIGAME, score, costInCents);
     }
