@@ -218,7 +218,8 @@ namespace Tests
                         }
                     }
                 }
-                foreach (int i in reach[cost])
+                // Last first, so the paths of the siblings before it stay as listed.
+                foreach (int i in reach[cost].OrderByDescending(i => i))
                 {
                     game.Do("drag " + wallet[i].path + " Canvas/MoneyTable/DropZone");
                 }
@@ -226,6 +227,7 @@ namespace Tests
                 Assert.True(game.WaitFor("You made a perfect payment!"));
                 Assert.Equal(2, Player.Stats.PayMinigameEvaluation.TotalScore);
                 Assert.Equal(1, Player.Stats.PerfectPayments);
+                Assert.True(game.WaitFor("SmallPopup/Title  Achievement unlocked"));
                 game.Do("click " + POPUP + "RightButton");
                 Assert.Equal(0, MoneyDropZone.Instance.GetTotalValueInCents());
                 Assert.True(Wallet.Instance.GetBreakdown().TotalValueInCents > 0);
