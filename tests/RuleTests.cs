@@ -6,8 +6,6 @@ namespace Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.Net;
-    using System.Net.Sockets;
     using System.Reflection;
     using Calendar;
     using Money;
@@ -49,7 +47,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ruletests-prefs-" + Environment.ProcessId + ".json"));
             PlayerPrefs.DeleteAll();
             Engine.Reset();
-            Example.GameScene scene = Example.GameScene.Build("http://127.0.0.1:" + FreePort() + "/", Data);
+            Example.GameScene scene = Example.GameScene.Build("http://127.0.0.1:" + Game.FreePort() + "/", Data);
             scene.Activate();
             Engine.Frame();
             return scene;
@@ -58,15 +56,6 @@ namespace Tests
         static GameObject Node(string path)
         {
             return Engine.Objects.First(o => Example.Commands.PathOf(o) == path);
-        }
-
-        static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         [Fact]
@@ -374,7 +363,7 @@ namespace Tests
                 return error;
             };
 
-            string url = "http://127.0.0.1:" + FreePort() + "/";
+            string url = "http://127.0.0.1:" + Game.FreePort() + "/";
             using (GameServer.Server server = new GameServer.Server(url, Path.Combine(AppContext.BaseDirectory, "accounts.json")))
             {
                 server.Start();
@@ -383,7 +372,7 @@ namespace Tests
                 Assert.Equal(404, fail(onError => RestManager.GetAccount("NOPE", null, onError)).Code);
             }
 
-            RestManager.Initialize(new Omega.Settings.AppSettings { ServerUrl = "http://127.0.0.1:" + FreePort() });
+            RestManager.Initialize(new Omega.Settings.AppSettings { ServerUrl = "http://127.0.0.1:" + Game.FreePort() });
             Assert.Equal(0, fail(onError => RestManager.GetAccount("P-001", null, onError)).Code);
         }
     }
