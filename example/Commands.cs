@@ -75,7 +75,8 @@ namespace Example
 
         /// <summary>
         /// Each active object on screen with a text, input, toggle, dropdown, button or picture,
-        /// and each note and coin, with its path.
+        /// and each note and coin, with its path; a note or coin also says whether it lies in the
+        /// wallet or in the drop zone.
         /// </summary>
         public string Show()
         {
@@ -129,12 +130,30 @@ namespace Example
             string description = Describe(gameObject);
             if (description != null && Mathf.Abs(position.x) <= GameScene.SCREEN_WIDTH / 2 && Mathf.Abs(position.y) <= GameScene.SCREEN_HEIGHT / 2)
             {
-                screen.AppendLine(PathOf(gameObject) + "  " + description);
+                screen.AppendLine(PathOf(gameObject) + "  " + description + (gameObject.TryGetComponent(out MoneyGameObject _) ? AreaOf(position) : ""));
             }
             foreach (GameObject child in Children(gameObject.transform))
             {
                 Show(child, screen);
             }
+        }
+
+        // A note or coin keeps the parent it had when it was laid down, so where it lies is told by
+        // its position against the wallet's and the drop zone's rects.
+        private string AreaOf(Vector3 position)
+        {
+            if (Inside(position, scene.DropZoneArea))
+            {
+                return " in the drop zone";
+            }
+            return Inside(position, scene.WalletArea) ? " in the wallet" : "";
+        }
+
+        private static bool Inside(Vector3 position, RectTransform area)
+        {
+            Vector3[] corners = new Vector3[4];
+            area.GetWorldCorners(corners);
+            return position.x >= corners[0].x && position.x <= corners[2].x && position.y >= corners[0].y && position.y <= corners[2].y;
         }
 
         private static string Describe(GameObject gameObject)

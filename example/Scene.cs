@@ -27,6 +27,8 @@ namespace Example
 
         public GameObject Root { get; private set; }
         public Canvas Canvas { get; private set; }
+        public RectTransform WalletArea { get; private set; }
+        public RectTransform DropZoneArea { get; private set; }
 
         private Assets assets;
         private Transform prefabs;
@@ -139,6 +141,8 @@ namespace Example
             Transform zoneNode = Node("DropZone", table.transform, 500, 0, 700, 440).transform;
             Text("Label", zoneNode, 0, 200, "Drop money here");
             Transform moneyParent = Node("Money", table.transform).transform;
+            WalletArea = (RectTransform)walletNode;
+            DropZoneArea = (RectTransform)zoneNode;
 
             MoneyGameObject[] moneyPrefabs = new MoneyGameObject[assets.Denominations.Length];
             RectTransform[] slots = new RectTransform[moneyPrefabs.Length];

@@ -28,11 +28,12 @@ namespace Tests
         public readonly StringWriter Log = new StringWriter();
         public Commands Commands { get; private set; }
         private readonly TextWriter console = Console.Out;
+        private readonly string prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json");
 
         public Game()
         {
             Console.SetOut(TextWriter.Synchronized(Log));
-            Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".json"));
+            Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefsPath);
             Server = new Server(Url, Path.Combine(AppContext.BaseDirectory, "accounts.json"));
             Server.Start();
             Start();
@@ -104,14 +105,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// Drags notes and coins that the screen lists under the wallet, by label (e.g. "note 20 €"),
+        /// Drags notes and coins that the screen lists in the wallet, by label (e.g. "note 20 €"),
         /// into the drop zone.
         /// </summary>
         public void Pay(params string[] labels)
         {
             foreach (string label in labels)
             {
-                string line = Lines().First(l => l.StartsWith("Canvas/MoneyTable/Wallet/") && l.EndsWith("[" + label + "]"));
+                string line = Lines().First(l => l.EndsWith("[" + label + "] in the wallet"));
                 Do("drag " + line.Split("  ")[0] + " Canvas/MoneyTable/DropZone");
             }
         }
@@ -159,6 +160,7 @@ namespace Tests
         {
             Console.SetOut(console);
             Server.Dispose();
+            File.Delete(prefsPath);
         }
 
         private string Send(HttpMethod method, string route, string body)

@@ -205,7 +205,7 @@ namespace Tests
                 int cost = (int)Math.Round(decimal.Parse(costLine.Split("  ")[1].TrimEnd('€'), CultureInfo.InvariantCulture) * 100);
 
                 // Finds notes and coins in the wallet that make the cost exactly.
-                List<(string path, int cents)> wallet = game.Lines().Where(l => l.StartsWith("Canvas/MoneyTable/Wallet/") && l.EndsWith("]")).Select(l => (l.Split("  ")[0], Cents(l))).ToList();
+                List<(string path, int cents)> wallet = game.Lines().Where(l => l.EndsWith("] in the wallet")).Select(l => (l.Split("  ")[0], Cents(l))).ToList();
                 List<int>[] reach = new List<int>[cost + 1];
                 reach[0] = new List<int>();
                 for (int i = 0; i < wallet.Count; i++)
@@ -240,11 +240,15 @@ namespace Tests
             using (Game game = new Game())
             {
                 game.Enter();
-                game.Do("click Canvas/MainMenu/CountChangeMinigame");
+                // After a pay game, the change is handed over with the pooled notes and coins of its wallet.
+                game.Do("click Canvas/MainMenu/PayMinigame");
+                Assert.True(game.WaitFor("Pay for this item"));
+                game.Do("click Canvas/PayMinigame/Panel/End", "click Canvas/MainMenu/CountChangeMinigame");
                 Assert.True(game.WaitFor("What is the correct change"));
                 string costLine = game.Lines().First(l => l.StartsWith("Canvas/CountChangeMinigame/Panel/Cost"));
                 decimal cost = decimal.Parse(costLine.Split("  ")[1].TrimEnd('€'), CultureInfo.InvariantCulture);
-                decimal paid = game.Lines().Where(l => l.EndsWith("]") && (l.Contains("[coin") || l.Contains("[note"))).Sum(l => Cents(l)) / 100m;
+                Assert.DoesNotContain("] in the wallet", game.Screen);
+                decimal paid = game.Lines().Where(l => l.EndsWith("] in the drop zone")).Sum(l => Cents(l)) / 100m;
                 string answer = game.Lines().First(l => l.EndsWith("[button] " + (paid - cost).ToString("F2", CultureInfo.InvariantCulture) + "€")).Split("  ")[0];
                 game.Do("click " + answer);
                 Assert.DoesNotContain("You did great!", game.Screen);
@@ -325,7 +329,7 @@ namespace Tests
 
         private static int Cents(string line)
         {
-            string label = line.Substring(line.LastIndexOf('[') + 6).TrimEnd(']');
+            string label = line.Substring(line.LastIndexOf('[') + 6).Split(']')[0];
             decimal value = decimal.Parse(label.Split(' ')[0], CultureInfo.InvariantCulture);
             return (int)(label.EndsWith("cent") ? value : value * 100);
         }
