@@ -35,7 +35,6 @@ namespace StandIn
             frameCount = 0;
             clock.Reset();
             Time.deltaTime = 0f;
-            Time.time = 0f;
         }
 
         public static void Frame()
@@ -47,7 +46,6 @@ namespace StandIn
             frameCount++;
             Time.deltaTime = clock.IsRunning ? (float)clock.Elapsed.TotalSeconds : (float)FrameSeconds;
             clock.Restart();
-            Time.time += Time.deltaTime;
 
             // Only work queued before this frame; what it queues waits for the next frame.
             context.RunPending();

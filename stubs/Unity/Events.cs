@@ -56,7 +56,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData
     {
         public Vector2 delta { get; set; }
-        public Vector2 position { get; set; }
     }
 
     public interface IBeginDragHandler

@@ -11,11 +11,7 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Linear,
-        InQuad,
         OutQuad,
-        InOutQuad,
-        InCubic,
         OutCubic,
         InExpo,
         OutExpo
@@ -48,11 +44,7 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear: return k;
-                case Ease.InQuad: return k * k;
                 case Ease.OutQuad: return k * (2f - k);
-                case Ease.InOutQuad: return k < 0.5f ? 2f * k * k : 1f - (2f - 2f * k) * (2f - 2f * k) / 2f;
-                case Ease.InCubic: return k * k * k;
                 case Ease.OutCubic: return 1f - (1f - k) * (1f - k) * (1f - k);
                 case Ease.InExpo: return k <= 0f ? 0f : (float)Math.Pow(2.0, 10.0 * k - 10.0);
                 case Ease.OutExpo: return k >= 1f ? 1f : 1f - (float)Math.Pow(2.0, -10.0 * k);

@@ -19,8 +19,6 @@ namespace UnityEngine.UI
         public Color normalColor;
         public Color highlightedColor;
         public Color selectedColor;
-        public Color pressedColor;
-        public Color disabledColor;
     }
 
     public class Selectable : Behaviour
@@ -31,9 +29,7 @@ namespace UnityEngine.UI
         {
             normalColor = Color.white,
             highlightedColor = Color.white,
-            selectedColor = Color.white,
-            pressedColor = Color.white,
-            disabledColor = Color.white
+            selectedColor = Color.white
         };
     }
 
