@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the game server stand-in and the game together; the server stops when the game quits.
-# Usage: bash example/play.sh [URL]  (commands on standard input, e.g. < example/session.txt)
+# Usage: bash example/play.sh [URL]  (commands on standard input)
 set -e
 cd "$(dirname "$0")/.."
 url="${1:-http://127.0.0.1:5080/}"
