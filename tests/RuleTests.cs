@@ -22,9 +22,15 @@ namespace Tests
     using Kit = Prime31.MessageKit;
     using Type = PaymentEvents.Type;
 
-    public class RuleTests
+    public class RuleTests : IDisposable
     {
         static readonly string Data = Path.Combine(AppContext.BaseDirectory, "Data");
+        static readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "ruletests-prefs-" + Environment.ProcessId + ".json");
+
+        public void Dispose()
+        {
+            File.Delete(PrefsPath);
+        }
 
         static MoneyDenomination Denomination(int cents, bool coin)
         {
@@ -44,7 +50,7 @@ namespace Tests
         // The example's whole scene, awake and started, with no remembered login.
         static Example.GameScene Scene()
         {
-            Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(Path.GetTempPath(), "ruletests-prefs-" + Environment.ProcessId + ".json"));
+            Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", PrefsPath);
             PlayerPrefs.DeleteAll();
             Engine.Reset();
             Example.GameScene scene = Example.GameScene.Build("http://127.0.0.1:" + Game.FreePort() + "/", Data);
