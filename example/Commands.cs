@@ -130,7 +130,7 @@ namespace Example
             string description = Describe(gameObject);
             if (description != null && Mathf.Abs(position.x) <= GameScene.SCREEN_WIDTH / 2 && Mathf.Abs(position.y) <= GameScene.SCREEN_HEIGHT / 2)
             {
-                screen.AppendLine(PathOf(gameObject) + "  " + description + (gameObject.TryGetComponent(out MoneyGameObject _) ? AreaOf(position) : ""));
+                screen.AppendLine(PathOf(gameObject) + "  " + description);
             }
             foreach (GameObject child in Children(gameObject.transform))
             {
@@ -156,11 +156,11 @@ namespace Example
             return position.x >= corners[0].x && position.x <= corners[2].x && position.y >= corners[0].y && position.y <= corners[2].y;
         }
 
-        private static string Describe(GameObject gameObject)
+        private string Describe(GameObject gameObject)
         {
             if (gameObject.TryGetComponent(out MoneyGameObject money))
             {
-                return (money.MoneyDenomination.IsCoin ? "[coin " : "[note ") + money.MoneyDenomination.Name + "]";
+                return (money.MoneyDenomination.IsCoin ? "[coin " : "[note ") + money.MoneyDenomination.Name + "]" + AreaOf(gameObject.transform.position);
             }
             if (gameObject.TryGetComponent(out Button button))
             {
