@@ -109,7 +109,7 @@ public class LoginManager : MonoBehaviour
                 });
 
                 PlayerPrefs.SetString("Username", username);
-                PlayerPrefs.SetString("Password", password);
+                PlayerPrefs.SetString("Password", rememberMeToggel.isOn ? password : "");
                 PlayerPrefs.SetInt("RememberMe", rememberMeToggel.isOn ? 1 : 0);
 
                 loginButton.interactable = true;

@@ -32,6 +32,10 @@ namespace Tests
                 Assert.True(game.WaitFor(() => game.Log.ToString().Split(NL).Contains("401")));
                 Assert.Contains("Canvas/Login/Login  [button] Login" + NL, game.Screen);
 
+                // Without "remember me" the password is not kept.
+                game.Login();
+                Assert.NotEqual("money123", UnityEngine.PlayerPrefs.GetString("Password"));
+                game.Start();
                 game.Login(rememberMe: true);
                 Assert.Contains("[dropdown] P-001 (options: P-001, P-002, P-003)", game.Screen);
 
