@@ -173,6 +173,18 @@ namespace Tests
                 Assert.DoesNotContain("Grid/Cell34/", game.Screen);
                 Assert.Equal(81000, game.WalletCents());
             }
+
+            // An optional event on the last day: skipping it ends the month once.
+            using (Game game = new Game())
+            {
+                game.PutSave("P-001", Game.Save(Game.Month(31, (30, DINNER_EVENT)), 28, MONEY_45));
+                game.Play();
+                Assert.True(game.WaitFor("Title  Optional"));
+                game.Do("click " + POPUP + "RightButton");
+                Assert.True(game.WaitFor("Title  Well Done"));
+                game.Do("click " + POPUP + "RightButton");
+                Assert.True(game.WaitFor("Title  New Month"));
+            }
         }
 
         [Fact]

@@ -308,13 +308,13 @@ namespace Calendar
       if (targets.Count > 0)
       {
         await calendarMarker.MoveMarkerAsync(targets);
+        UpdateDayStates();
       }
 
-      UpdateDayStates();
       isMarkerMoving = false;
-      // Checked after the event popup for that day has been shown, so a last-day event and the
-      // month-end popup appear together.
-      if (currentDayOfMonth >= currentMonth.Days.Length - 1)
+      // The month ends on arriving at its last day, or, when that day has an event, on the call
+      // made once the event has ended or been skipped, which takes no step.
+      if (currentDayOfMonth >= currentMonth.Days.Length - 1 && (targets.Count == 0 || currentMonth.Days[currentDayOfMonth].PaymentEventType == Type.NO_EVENT))
       {
         OnMonthEnd();
       }

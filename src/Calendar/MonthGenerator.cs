@@ -19,7 +19,7 @@ namespace Calendar
     /// <summary>
     /// Days are named on from the weekday after previousDay and numbered 1..numberOfDays. Each
     /// obligatory and optional event lands once on its own random day, never the first (the
-    /// marker starts there) nor the last (the month-end popup comes with it).
+    /// marker starts there) nor the last (the month ends there).
     /// </summary>
     public Month GenerateMonth(int numberOfDays, Day previousDay, int monthCount)
     {
