@@ -126,7 +126,7 @@ namespace Tests
                 Assert.True(game.WaitFor(() => game.Log.ToString().Contains("Save completed")));
                 Assert.Equal(1000, game.WalletCents());
                 Assert.Equal(35f, Player.LastMonthEconomics.GetObligatorySpending());
-                Assert.Equal(1, Player.Stats.PayInternetEvaluation.TotalScore);
+                Assert.Equal((2, 1), (Player.Stats.PayInternetEvaluation.Attempts, Player.Stats.PayInternetEvaluation.TotalScore));
                 Assert.Contains(game.Server.Analytics, a => a.Contains("\"type\":\"PAY_INTERNET\",\"score\":1"));
                 Save saved = game.SavedGame("P-001");
                 Assert.Equal(2, saved.CurrentDay);

@@ -148,9 +148,6 @@ namespace PaymentEvents
       else
       {
         ShowUnderpaidMessage();
-        // This evaluation is added here and again in OnEventEnd, so an underpayment records two
-        // zero evaluations.
-        Player.Stats.AddEvaluation(eventType, 0);
       }
 
       OnEventEnd(score);
