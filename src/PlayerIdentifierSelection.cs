@@ -79,6 +79,11 @@ public class PlayerIdentifierSelection : MonoBehaviour
 
     void ChangePlayer()
     {
+        if (identifierDropdown.value >= currentPlayers.Count)
+        {
+            return;
+        }
+
         PlayerAccountInfo selected = currentPlayers[identifierDropdown.value];
 
         PlayerPrefs.SetString("PlayerIdentifier", selected.identifier);
@@ -90,6 +95,12 @@ public class PlayerIdentifierSelection : MonoBehaviour
             if(!string.IsNullOrEmpty(playerAccount.save))
             {
                 Player.LoadSave(SaveManager.Save = JsonConvert.DeserializeObject<Save>(playerAccount.save));
+            }
+            else
+            {
+                // No save: start afresh rather than with the previous player's save.
+                SaveManager.Save = null;
+                Player.LoadSave(new Save(null, 0, "", new List<string>(), new Statistics.Stats()));
             }
                 
             settingsPanel.SetActive(false);

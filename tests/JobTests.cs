@@ -62,6 +62,13 @@ namespace Tests
                 Assert.True(game.WaitFor("[button] Play"));
                 Assert.Equal("P-002", Player.ID);
                 Assert.Equal(4500, game.WalletCents());
+
+                // A player with no save, picked after P-002, does not go on with P-002's save.
+                StandIn.Engine.Objects.First(o => Example.Commands.PathOf(o) == "Canvas/PlayerSelection").SetActive(true);
+                game.Do("select Canvas/PlayerSelection/Identifier 0", "click Canvas/PlayerSelection/Enter");
+                Assert.True(game.WaitFor(() => Player.ID == "P-001"));
+                Assert.Equal(0, game.WalletCents());
+                Assert.Null(SaveManager.Save);
             }
         }
 
