@@ -220,6 +220,21 @@ namespace Tests
             commands.Find(large + "RightButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(Engine.RunUntil(() => !Node("Canvas/Popups/LargePopup").activeSelf, 2));
             Assert.Equal(1, clicked);
+
+            // A blocking popup queued behind a closing one keeps the background faded.
+            PopupManager.ShowPopup(new PopupCreateInfo { PopupType = PopupType.LARGE, Title = "Third", Content = new PopupContent[0], BlockBackground = true });
+            PopupManager.ShowPopup(new PopupCreateInfo { PopupType = PopupType.LARGE, Title = "Fourth", Content = new PopupContent[0], BlockBackground = true });
+            Engine.RunFor(0.2);
+            commands.Find(large + "RightButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => text(large + "Title") == "Fourth", 2));
+            Engine.RunFor(0.2);
+            Assert.True(Node("Canvas/Popups/Fade").activeSelf);
+
+            // After ClosePopups, the next popup is shown.
+            PopupManager.ClosePopups();
+            PopupManager.ShowPopup(new PopupCreateInfo { PopupType = PopupType.LARGE, Title = "Fifth", Content = new PopupContent[0] });
+            Assert.True(Node("Canvas/Popups/LargePopup").activeSelf);
+            Assert.Equal("Fifth", text(large + "Title"));
         }
 
         [Fact]

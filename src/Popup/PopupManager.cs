@@ -126,10 +126,12 @@ namespace Popup
 
         /// <summary>
         /// Alpha is reset to 0 first, so every blocking popup fades in from transparent to
-        /// ALPHA_FADE rather than from the previous alpha.
+        /// ALPHA_FADE rather than from the previous alpha. A fade-out still running is killed, so
+        /// its end does not hide the fade again.
         /// </summary>
         private void FadeBackground()
         {
+            fadeImage.DOKill();
             fadeImage.gameObject.SetActive(true);
             Color fadeColor = fadeImage.color;
             fadeColor.a = 0;
@@ -156,7 +158,8 @@ namespace Popup
 
             }
             
-            if (popupCreateInfo.BlockBackground)
+            PopupContainer other = popupContainer == Instance.largePopup ? Instance.smallPopup : Instance.largePopup;
+            if (popupCreateInfo.BlockBackground && !(other.gameObject.activeSelf && other.popupCreateInfo.BlockBackground))
             {
                 Instance.fadeImage.DOFade(0, TWEEN_DURATION).OnComplete(() =>
                 {
@@ -167,7 +170,7 @@ namespace Popup
 
         /// <summary>
         /// Hides both containers at once and drops everything queued, without waiting for close
-        /// animations. OnPopupClosed is not called, so the busy flags keep their values.
+        /// animations. OnPopupClosed is not called, so both slots are freed here.
         /// </summary>
         public static void ClosePopups()
         {
@@ -175,6 +178,8 @@ namespace Popup
             Instance.smallPopup.gameObject.SetActive(false);
             Instance.largePopupQueue.Clear();
             Instance.smallPopupQueue.Clear();
+            Instance.largePopupBusy = false;
+            Instance.smallPopupBusy = false;
             
             Instance.fadeImage.DOFade(0, TWEEN_DURATION).OnComplete(() =>
             {

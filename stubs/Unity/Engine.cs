@@ -68,7 +68,7 @@ namespace StandIn
 
             foreach (Tween tween in tweens.ToArray())
             {
-                if (tween.createdFrame >= frameCount)
+                if (tween.killed || tween.createdFrame >= frameCount)
                 {
                     continue;
                 }
@@ -133,6 +133,16 @@ namespace StandIn
         {
             tween.createdFrame = frameCount;
             tweens.Add(tween);
+        }
+
+        // A killed tween is skipped also when the frame that kills it has already listed it.
+        internal static void KillTweens(object target)
+        {
+            foreach (Tween tween in tweens.FindAll(t => t.target == target))
+            {
+                tween.killed = true;
+                tweens.Remove(tween);
+            }
         }
 
         // Runs Awake/OnEnable or OnDisable after go's activeInHierarchy may have changed.

@@ -25,6 +25,8 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal Action<float> apply;
         internal int createdFrame;
+        internal object target;
+        internal bool killed;
 
         // Returns true when finished (end value set, OnComplete called).
         internal bool Advance(float deltaTime)
@@ -61,8 +63,9 @@ namespace DG.Tweening
 
     public class Tweener : Tween
     {
-        internal Tweener(float duration, Action<float> apply)
+        internal Tweener(object target, float duration, Action<float> apply)
         {
+            this.target = target;
             this.duration = duration;
             this.apply = apply;
             Engine.AddTween(this);
@@ -71,10 +74,16 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        // Stops the target's running tweens without completing them: no end value, no OnComplete.
+        public static void DOKill(this Component target)
+        {
+            Engine.KillTweens(target);
+        }
+
         public static Tweener DOFade(this Image target, float endAlpha, float duration)
         {
             float start = target.color.a;
-            return new Tweener(duration, k =>
+            return new Tweener(target, duration, k =>
             {
                 Color c = target.color;
                 c.a = Tween.Lerp(start, endAlpha, k);
@@ -85,14 +94,14 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
             Vector3 s = target.localScale;
-            return new Tweener(duration, k => target.localScale = new Vector3(
+            return new Tweener(target, duration, k => target.localScale = new Vector3(
                 Tween.Lerp(s.x, endValue.x, k), Tween.Lerp(s.y, endValue.y, k), Tween.Lerp(s.z, endValue.z, k)));
         }
 
         public static Tweener DOAnchorPos3DX(this RectTransform target, float endValue, float duration)
         {
             float start = target.localPosition.x;
-            return new Tweener(duration, k =>
+            return new Tweener(target, duration, k =>
             {
                 Vector3 p = target.localPosition;
                 p.x = Tween.Lerp(start, endValue, k);
