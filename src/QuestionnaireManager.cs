@@ -82,7 +82,7 @@ public class QuestionnaireManager : MonoBehaviour
 
     void SelectAnswer(int answerIndex)
     {
-        if (questionConfirmed) return; // Can't change answer after confirmation
+        if (questionConfirmed) return; // Can't change a right answer after confirmation
 
         if (selectedAnswerIndex == answerIndex && questionAnswered)
         {
@@ -149,9 +149,10 @@ public class QuestionnaireManager : MonoBehaviour
             answerButtons[i].colors = colorBlock;
         }
 
+        // Only a right answer is final; after a wrong one the player may pick again.
         if(selectedAnswerIndex == currentQuestion.correctAnswerIndex)
         {
-
+            questionConfirmed = true;
             OnCorrectAsnwerSelected?.Invoke();
         }
     }

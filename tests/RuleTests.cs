@@ -267,6 +267,11 @@ namespace Tests
             click(2);
             Assert.Equal(1, correct);
             Assert.Equal(questionnaire.correctColor, color(2));
+            click(2);
+            click(1);
+            click(1);
+            Assert.Equal(1, correct);
+            Assert.Equal(new[] { questionnaire.correctColor, questionnaire.normalColor }, new[] { color(2), color(1) });
         }
 
         class Receiver : MessageReceiver, MessageReceiver<int>, MessageReceiver<int, string>
