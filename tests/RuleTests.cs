@@ -85,6 +85,7 @@ namespace Tests
             Assert.Equal(1430, sum.TotalValueInCents);
             Assert.Throws<InvalidOperationException>(() => Breakdown((two, 1), (five, 1)) - Breakdown((two, 2)));
             Assert.Throws<InvalidOperationException>(() => Breakdown((two, 1)) - Breakdown((five, 1)));
+            Assert.Throws<InvalidOperationException>(() => Breakdown((five, 1)) - Breakdown((two, 1)));
 
             a.RemoveDenomination(two, 2);
             a.RemoveDenomination(ten, 1);

@@ -20,7 +20,7 @@ namespace Money
     public int TotalValueInCents
     { 
         // Recomputed from the entries on every read, so the result reflects the list even if the
-        // stored field has drifted, for example after Clear.
+        // stored field has drifted.
         get 
         { 
             UpdateValueInCents();
@@ -148,7 +148,11 @@ namespace Money
     /// <summary>
     /// Clear the breakdown
     /// </summary>
-    public void Clear() => breakdown.Clear();
+    public void Clear()
+    {
+        breakdown.Clear();
+        totalValueInCents = 0;
+    }
 
     /// <summary>
     /// Get formatted string representation
@@ -296,6 +300,10 @@ namespace Money
                     throw new InvalidOperationException(
                         $"Cannot subtract {dc.count} of {dc.denomination.Name} when only {current.count} available");
                 }
+            }
+            else
+            {
+                throw new InvalidOperationException($"Cannot subtract {dc.denomination.Name} when none is available");
             }
         }
 
