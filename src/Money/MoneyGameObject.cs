@@ -8,8 +8,8 @@ using UnityEngine.EventSystems;
 namespace Money
 {
     /// <summary>
-    /// A draggable note or coin; it leaves the wallet or zone when picked up and joins whichever
-    /// one it overlaps when dropped.
+    /// A draggable note or coin; it leaves the wallet or zone when picked up and, when dropped,
+    /// joins the zone if it overlaps it, else the wallet if it overlaps that.
     /// </summary>
     public class MoneyGameObject : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
@@ -89,8 +89,7 @@ namespace Money
             {
                 dropZone.AddMoney(this);
             }
-
-            if (AreRectsOverlapping(rectTransform, walletRectTransform))
+            else if (AreRectsOverlapping(rectTransform, walletRectTransform))
             {
                 wallet.AddMoney(this);
             }
