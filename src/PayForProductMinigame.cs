@@ -53,7 +53,7 @@ public class PayForProductMinigame : MonoBehaviour
         productTitleText.text = product.Title;
         productImage.sprite = product.Image;
         productImage.preserveAspect = true;
-        costText.text = product.Cost.ToString() + "€";
+        costText.text = product.Cost.ToString("F2") + "€";
     }
 
     private void GiveWalletMoney()

@@ -115,7 +115,7 @@ namespace Tests
             {
                 game.PutSave("P-001", Game.Save(Game.Month(31, (2, PAY_INTERNET)), 0, MONEY_45));
                 StartEvent(game, "Mandatory");
-                Assert.Contains("BillEvent/Title  Internet" + NL + "Canvas/Game/BillEvent/Cost  35€", game.Screen);
+                Assert.Contains("BillEvent/Title  Internet" + NL + "Canvas/Game/BillEvent/Cost  35.00€", game.Screen);
 
                 game.Pay("note 20 €");
                 game.Do("click Canvas/MoneyTable/Pay");
@@ -156,7 +156,7 @@ namespace Tests
                 Assert.Contains("Item1/Amount  1" + NL, game.Screen);
                 Assert.Contains("GroceryOrder/Total  3.70 €", game.Screen);
                 game.Do("click Canvas/Game/GroceryOrder/Order");
-                Assert.True(game.WaitFor("OptionalEvent/Title  Grocery order" + NL + "Canvas/Game/OptionalEvent/Cost  3.7€"));
+                Assert.True(game.WaitFor("OptionalEvent/Title  Grocery order" + NL + "Canvas/Game/OptionalEvent/Cost  3.70€"));
             }
         }
 

@@ -28,13 +28,16 @@ namespace PaymentEvents
       titleText.text = paymentEvent.Name;
       detailsBackgroundImage.sprite = paymentEvent.DetailsBackgroundSprite;
       descriptionText.text = "";
-      costText.text = cost.ToString() + "€";
-      // The background is only switched on and set, never switched off, so a container keeps the
-      // previous image when an event has none.
+      costText.text = cost.ToString("F2") + "€";
+      // An event with no background hides the previous event's image.
       if (paymentEvent.BackgroundImage != null)
       {
         backgroundImage.gameObject.SetActive(true);
         backgroundImage.sprite = paymentEvent.BackgroundImage;
+      }
+      else
+      {
+        backgroundImage.gameObject.SetActive(false);
       }
     }
 
