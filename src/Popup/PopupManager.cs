@@ -71,8 +71,8 @@ namespace Popup
 
         /// <summary>
         /// Any type other than LARGE goes to the small slot. The busy flag is set here and is
-        /// cleared only in OnPopupClosed when that slot's queue is empty. A large and a small popup
-        /// can be on screen together, but never two of the same kind.
+        /// cleared in OnPopupClosed when that slot's queue is empty, or by ClosePopups. A large and
+        /// a small popup can be on screen together, but never two of the same kind.
         /// </summary>
         private void QueuePopup(PopupCreateInfo popupInfo)
         {
