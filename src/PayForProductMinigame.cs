@@ -58,11 +58,11 @@ public class PayForProductMinigame : MonoBehaviour
 
     private void GiveWalletMoney()
     {
-        MoneyBreakdown breakdown1 = MoneyManager.Instance.GenerateRandomBreakdown(costAmount, false);
-        MoneyBreakdown breakdown2 = MoneyManager.Instance.GenerateRandomBreakdown(costAmount, true);
+        MoneyBreakdown notesAndCoins = MoneyManager.Instance.GenerateRandomBreakdown(costAmount, false);
+        MoneyBreakdown coinsOnly = MoneyManager.Instance.GenerateRandomBreakdown(costAmount, true);
 
-        MoneyBreakdown breakAmount = breakdown1 + breakdown2;
-        ShowMoneyInfo moneyInfo = new ShowMoneyInfo(Position.WALLET, breakAmount);
+        MoneyBreakdown walletMoney = notesAndCoins + coinsOnly;
+        ShowMoneyInfo moneyInfo = new ShowMoneyInfo(Position.WALLET, walletMoney);
 
         MoneyGameobjectManager.Instance.ShowMoney(moneyInfo);
     }
