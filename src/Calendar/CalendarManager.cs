@@ -296,8 +296,7 @@ namespace Calendar
         int dayIndex = dayContainerIndex + currentDayOfMonth;
         // Unlike ShowMonth, there is no bounds check here, so a month running past the grid would
         // throw.
-        RectTransform rectTransform = (RectTransform)dayContainers[dayIndex].transform;
-        targets.Add(rectTransform.position);
+        targets.Add(dayContainers[dayIndex].transform.position);
 
         if (currentMonth.Days[currentDayOfMonth].PaymentEventType != Type.NO_EVENT)
         {

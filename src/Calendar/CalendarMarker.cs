@@ -19,17 +19,15 @@ namespace Calendar
     /// </summary>
     private async Task MoveAsync(Vector3 target)
     {
-      RectTransform rectTransform = (RectTransform)transform;
-      Vector3 start = rectTransform.position;
+      Vector3 start = transform.position;
       float duration = 0;
       while (duration < LERP_DURATION)
       {
-        Vector3 nextPosition = Vector3.Lerp(start, target, duration / LERP_DURATION);
-        rectTransform.position = nextPosition;
+        transform.position = Vector3.Lerp(start, target, duration / LERP_DURATION);
         duration += Time.deltaTime;
         await Task.Yield();
       }
-      rectTransform.position = target;
+      transform.position = target;
     }
 
     /// <summary>
@@ -46,8 +44,7 @@ namespace Calendar
 
     public void Move(Vector3 target)
     {
-      RectTransform rectTransform = (RectTransform)transform;
-      rectTransform.position = target;
+      transform.position = target;
     }
   }
 }
