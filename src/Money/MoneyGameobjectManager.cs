@@ -50,12 +50,12 @@ namespace Money
         {
             for (int i = 0; i < moneyPrefabs.Length; ++i)
             {
-                MoneyDenomination denoimination = moneyPrefabs[i].MoneyDenomination;
-                moneyDenominationMap.Add(denoimination, moneyPrefabs[i].gameObject);
+                MoneyDenomination denomination = moneyPrefabs[i].MoneyDenomination;
+                moneyDenominationMap.Add(denomination, moneyPrefabs[i].gameObject);
 
                 Queue<GameObject> poolQueue = new Queue<GameObject>();
                 poolQueue.Enqueue(moneyPrefabs[i].gameObject);
-                moneyPool.Add(denoimination, poolQueue);
+                moneyPool.Add(denomination, poolQueue);
 
                 moneyPrefabs[i].gameObject.SetActive(false);
                 // Wallet.Instance and MoneyDropZone.Instance resolve by scene search if their

@@ -50,18 +50,18 @@ namespace Popup
             {
                 if (content.ContentType == PopupContentType.TEXT)
                 {
-                    UnityEngine.GameObject intance;
+                    GameObject instance;
                     if (textCount < activeTexts.Count)
                     {
-                        intance = activeTexts[textCount];
-                        intance.SetActive(true);
+                        instance = activeTexts[textCount];
+                        instance.SetActive(true);
                     }
                     else
                     {
-                        intance = Instantiate(textPrefab, contentParent);
-                        activeTexts.Add(intance);
+                        instance = Instantiate(textPrefab, contentParent);
+                        activeTexts.Add(instance);
                     }
-                    TMP_Text newText = intance.GetComponent<TMP_Text>();
+                    TMP_Text newText = instance.GetComponent<TMP_Text>();
                     
                     if (newText != null)
                     {
